@@ -534,6 +534,70 @@ namespace SForce
         }
 
 
+        public bool CreateRecords(String[] saCreateRecords, out String sIds)
+        {
+            int iLength = saCreateRecords.Length;
+            int iOffset = 0;
+
+            sIds = "";
+
+            for (int i = 0; i < iLength; i++)
+            {
+                if (i == 0)
+                {
+                    if (iLength > 200)
+                    {
+                        m_soaCreateRecords =   new SForceWrapper.SForceAPI.sObject[200];
+                    }
+                    else
+                    {
+                        m_soaCreateRecords =   new SForceWrapper.SForceAPI.sObject[iLength];
+                    }
+                }
+
+                String[] saRecord = saCreateRecords[iOffset + i].Split('\t');
+
+                m_soaCreateRecords[i] = CreateStringToObject(saRecord);
+
+                if ((i == 199) || (i == iLength - 1))
+                {
+                    try
+                    {
+                        SaveResult[] saveResults = m_binding.create(m_soaCreateRecords);
+
+                        for (int j = 0; j < saveResults.Length; j++)
+                        {
+                            if (!saveResults[j].success)
+                            {
+                                LogWrite("Item " + j.ToString() + " had an error creating.");
+                                LogWrite("The error reported was: "
+                                + saveResults[j].errors[0].message);
+                            }
+                            else
+                            {
+                                // hand back the posted reference with the new id
+                                sIds = sIds + saCreateRecords[iOffset + j].Split('\t')[2] + "\t" + saveResults[j].id + "\r\n";
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        LogWrite("Exception: DLL CreateRecords()");
+                        ErrorLogWrite(ex.Message, ex);
+                        MessageBox.Show(ex.Message, "SalesForce UpdateData failed", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return false;
+                    }
+
+                    iOffset = iOffset + (i + 1);
+                    iLength = iLength - (i + 1);
+                    i = -1;
+                }
+            }
+
+            return true;
+
+        }
+
         public bool UpdateRecords(String[] saUpdateRecords)
         {
             int iLength = saUpdateRecords.Length;
