@@ -1,5 +1,4 @@
 using System;
-using Act.Data;
 using SellazaAct7Lists;
 using Act.Framework.Contacts;
 using Act.Framework;

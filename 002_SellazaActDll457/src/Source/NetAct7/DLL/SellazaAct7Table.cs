@@ -1,11 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Act;
 using Act.Framework;
-using Act.Framework.ComponentModel;
-using Act.Shared.Collections;
-using Act.Shared.Messaging.Types;
 using System.Runtime.InteropServices;
 using Act.Framework.Groups;
 using Act.Framework.Contacts;
@@ -13,14 +9,12 @@ using Act.Framework.Notes;
 using System.Drawing;
 using System.IO;
 using System.Drawing.Imaging;
-using Act.Shared.Licensing;
 using Act.Framework.Histories;
 using System.Security.Cryptography;
 using Act.Framework.Phones;
 using Act.Framework.MutableEntities;
 using Act.Framework.Database;
-using Act.Shared.Config;
-using Act.Shared.Config.Settings;
+using ObveLia;
 
 // Base class for manipulating ACT database.
 //
