@@ -219,6 +219,8 @@ public class SellazaActTests
         Assert.True(fw.Contacts.MoveToGroup(1));
         Assert.Equal(1, fw.Contacts.GetCurrentGroupIndex());
         Assert.Equal(2, fw.Contacts.GetGroupCount());
+        Assert.False(fw.Contacts.MoveToGroup(2));
+        Assert.Equal(0, fw.Contacts.GetCurrentGroupIndex());
     }
 
     [Fact]

@@ -160,7 +160,7 @@ internal partial class SellazaAct7ContactTable
         InternalSetField( GetFieldDescriptor( saNames[i] ), m_pContact, saParts[i] );
       }
     }
-    if ( ( m_psFullName == "-" ) && ( ( m_psFirstName + m_psMiddleName + m_psLastName ) != "---" ) )
+    if ( ( m_psFullName == "-" ) && Array.Exists( saParts, s => s != "-" ) )
     {
       saParts = new String[] { GetFieldAsString( "FIRSTNAME" ), GetFieldAsString( "MIDDLENAME" ), GetFieldAsString( "LASTNAME" ) };
       InternalSetField( GetFieldDescriptor( "FULLNAME" ), m_pContact, String.Join( " ", Array.FindAll( saParts, s => s != "" ) ) );

@@ -199,7 +199,7 @@ internal abstract partial class SellazaAct7Table
       Boolean bSuccess = false;
 
       if ( ( m_gGroupsList == null ) ||
-           ( ( m_iOnGroup >= (Int32)m_gGroupsList.Count ) ) )
+           ( ( iGroup >= (Int32)m_gGroupsList.Count ) ) )
       {
         m_iOnGroup = 0;
         bSuccess = false;
