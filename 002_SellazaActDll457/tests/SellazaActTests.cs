@@ -179,6 +179,7 @@ public class SellazaActTests
         Add(fw.DateBook, "REGARDING=Call", "ACTIVITYTYPE=1", "STARTTIME=2026-12-02 10:00:00");
         Add(fw.DateBook, "REGARDING=Meeting", "ACTIVITYTYPE=2", "STARTTIME=2026-12-01 10:00:00");
         Add(fw.DateBook, "REGARDING=To-do", "ACTIVITYTYPE=3", "STARTTIME=2026-12-01 11:00:00");
+        Add(fw.DateBook, "REGARDING=After", "ACTIVITYTYPE=2", "STARTTIME=2027-01-01 09:00:00");
         ListManager pList = new ListManager(fw.ActFW, 'A');
         new SellazaActivityListSplit(null, null, "2,1", pList, fw.ActFW, new DateTime(2026, 12, 1), new DateTime(2026, 12, 31));
         Assert.Equal(new[] { "Meeting", "Call" }, pList.Cast<Act.Framework.MutableEntities.MutableEntity>()
