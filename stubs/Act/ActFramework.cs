@@ -87,16 +87,14 @@ namespace Act.Framework.Database
         {
             m_pCreate = pCreate;
             sFields = "Record_ID:ID " + sFields;
-            m_pFields = sFields.Split(' ').Select(s => s.Split(':')).Select(a => a.Length > 2 && a[2] == "Phone"
-                ? new PhoneNumberFieldDescriptor() : new DBFieldDescriptor()).ToArray();
-            for (int i = 0; i < m_pFields.Length; i++)
-            {
-                string[] a = sFields.Split(' ')[i].Split(':');
-                m_pFields[i].DisplayName = a[0].Replace('_', ' ');
-                m_pFields[i].ColumnName = a[1];
-                m_pFields[i].TableName = sTable;
-                m_pFields[i].ACTFieldType = a.Length > 2 ? (FieldDataType)Enum.Parse(typeof(FieldDataType), a[2]) : FieldDataType.Character;
-            }
+            m_pFields = sFields.Split(' ').Select(s => s.Split(':')).Select(a => {
+                DBFieldDescriptor f = a.Length > 2 && a[2] == "Phone" ? new PhoneNumberFieldDescriptor() : new DBFieldDescriptor();
+                f.DisplayName = a[0].Replace('_', ' ');
+                f.ColumnName = a[1];
+                f.TableName = sTable;
+                f.ACTFieldType = a.Length > 2 ? (FieldDataType)Enum.Parse(typeof(FieldDataType), a[2]) : FieldDataType.Character;
+                return f;
+            }).ToArray();
         }
 
         public DBFieldDescriptor GetFieldDescriptor(string sName)
