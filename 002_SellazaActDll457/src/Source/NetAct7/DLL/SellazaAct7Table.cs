@@ -30,9 +30,9 @@ internal abstract partial class SellazaAct7Table
     //
     // ACT! field data types that need special handling.
     //
-    private const FieldDataType PictureFieldType   = (FieldDataType)14;
-    private const FieldDataType CurrencyFieldType1 = (FieldDataType)8;
-    private const FieldDataType CurrencyFieldType2 = (FieldDataType)9;
+    private const FieldDataType PictureFieldType   = FieldDataType.Picture;
+    private const FieldDataType CurrencyFieldType1 = FieldDataType.Currency;
+    private const FieldDataType CurrencyFieldType2 = FieldDataType.Decimal;
 
     //
     // Public Methods
@@ -199,7 +199,7 @@ internal abstract partial class SellazaAct7Table
       Boolean bSuccess = false;
 
       if ( ( m_gGroupsList == null ) ||
-           ( ( iGroup >= (Int32)m_gGroupsList.Count ) ) )
+           ( ( iGroup >= m_gGroupsList.Count ) ) )
       {
         m_iOnGroup = 0;
         bSuccess = false;
