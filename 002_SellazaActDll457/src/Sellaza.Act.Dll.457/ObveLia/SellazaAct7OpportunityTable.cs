@@ -77,13 +77,13 @@ namespace ObveLia {
 			return bReturn;
 		}
 
-		public override bool SetField(string sFieldName,ref double bValue) {
+		public override bool SetField(string sFieldName,ref double dValue) {
 			bool bReturn;
 			if(m_bSubRecord) {
-				bReturn=SetProductField(sFieldName,ref bValue);
+				bReturn=SetProductField(sFieldName,ref dValue);
 			}
 			else {
-				bReturn=InternalSetField(GetFieldDescriptor(sFieldName),m_pOpportunity,ref bValue);
+				bReturn=InternalSetField(GetFieldDescriptor(sFieldName),m_pOpportunity,ref dValue);
 			}
 			return bReturn;
 		}

@@ -122,7 +122,7 @@ internal abstract partial class SellazaAct7Table
         return bSuccess;
     }
     [return: MarshalAs(UnmanagedType.U1)]
-    public virtual bool SetField( String sFieldName, ref double bValue )
+    public virtual bool SetField( String sFieldName, ref double dValue )
     {
         Boolean bSuccess = false;
 
@@ -362,11 +362,10 @@ internal abstract partial class SellazaAct7Table
     // by the caller.
     //
     [return: MarshalAs(UnmanagedType.U1)]
-    protected virtual Boolean InternalSetField( DBFieldDescriptor pFieldDesc, Object pItem, ref double bValue )
+    protected virtual Boolean InternalSetField( DBFieldDescriptor pFieldDesc, Object pItem, ref double dValue )
     {
       System.Exception e = null;
       Boolean bSetOk = false;
-      decimal dValue = 0;
 
       try
       {
@@ -376,11 +375,10 @@ internal abstract partial class SellazaAct7Table
           {
             case CurrencyFieldType1:
             case CurrencyFieldType2:
-              dValue = (decimal)bValue;
-              pFieldDesc.SetValue( pItem, dValue );
+              pFieldDesc.SetValue( pItem, (decimal)dValue );
               break;
             default:
-              pFieldDesc.SetValue( pItem, bValue );
+              pFieldDesc.SetValue( pItem, dValue );
               break;
           }
 
@@ -639,10 +637,10 @@ internal partial class SellazaAct7ActivityTable : SellazaAct7Table
   }
 
   //
-  // SetField( sFieldName, bValue )
+  // SetField( sFieldName, ref dValue )
   //
   [return: MarshalAs(UnmanagedType.U1)]
-  public override bool SetField( String sFieldName, ref double bValue )
+  public override bool SetField( String sFieldName, ref double dValue )
   {
     Boolean bSuccess = false;
     
@@ -650,11 +648,11 @@ internal partial class SellazaAct7ActivityTable : SellazaAct7Table
     {
       if ( m_bAddingRecord )
       {
-        bSuccess = InternalSetField( m_pActFW.Activities.GetFieldDescriptor( sFieldName ), m_pActivityTemplate, ref bValue );
+        bSuccess = InternalSetField( m_pActFW.Activities.GetFieldDescriptor( sFieldName ), m_pActivityTemplate, ref dValue );
       }
       else
       {
-        bSuccess = InternalSetField( m_pActFW.Activities.GetFieldDescriptor( sFieldName ), m_pActivity, ref bValue );
+        bSuccess = InternalSetField( m_pActFW.Activities.GetFieldDescriptor( sFieldName ), m_pActivity, ref dValue );
       }
     }
 
@@ -789,10 +787,10 @@ internal partial class SellazaAct7NoteTable : SellazaAct7Table
   // SetField( sFieldName, ref dValue )
   //
   [return: MarshalAs(UnmanagedType.U1)]
-  public override bool SetField( String sFieldName, ref double bValue )
+  public override bool SetField( String sFieldName, ref double dValue )
   {
     Boolean bSuccess;
-    bSuccess = InternalSetField( m_pActFW.Notes.GetFieldDescriptor( sFieldName ), m_pCurrentNote, ref bValue );
+    bSuccess = InternalSetField( m_pActFW.Notes.GetFieldDescriptor( sFieldName ), m_pCurrentNote, ref dValue );
 
     return bSuccess;
   }
