@@ -108,8 +108,6 @@ internal abstract partial class SellazaAct7Table
     public virtual Byte[] GetFieldAsBinary( String sName )
     {
         Byte[] cbVal = null;
-        
-      cbVal = null;
             
       return cbVal;
     }
@@ -279,7 +277,6 @@ internal abstract partial class SellazaAct7Table
       System.Exception e = null;
       Bitmap image = null;
 
-      cbMemory = null;
       try
       {
         if ( pFieldDesc != null )
@@ -325,7 +322,6 @@ internal abstract partial class SellazaAct7Table
     [return: MarshalAs(UnmanagedType.U1)]
     protected virtual Boolean InternalSetField( DBFieldDescriptor pFieldDesc, Object pItem, Byte[] cbValue )
     {
-      System.Exception e = null;
       MemoryStream stream = null;
       Boolean bSetOk = false;
       Bitmap image = null;
@@ -351,7 +347,6 @@ internal abstract partial class SellazaAct7Table
       catch( System.Exception ex )
       {
         Module1.SellazaErrorLogWrite( ex.ToString( ), ex );
-        e = ex;
       }
 
       return bSetOk;
@@ -364,7 +359,6 @@ internal abstract partial class SellazaAct7Table
     [return: MarshalAs(UnmanagedType.U1)]
     protected virtual Boolean InternalSetField( DBFieldDescriptor pFieldDesc, Object pItem, ref double dValue )
     {
-      System.Exception e = null;
       Boolean bSetOk = false;
 
       try
@@ -388,7 +382,6 @@ internal abstract partial class SellazaAct7Table
       catch( System.Exception ex )
       {
         Module1.SellazaErrorLogWrite( ex.ToString( ), ex );
-        e = ex;
       }
 
       return bSetOk;
@@ -396,9 +389,7 @@ internal abstract partial class SellazaAct7Table
 
     protected void SetPhoneField( PhoneNumberFieldDescriptor field, String sData, MutableEntity pEntity )
     {
-      PhoneNumber pPhone = null;
-
-      pPhone = m_pActFW.PhoneManager.GetPhoneNumberFromString( sData, pEntity );
+      PhoneNumber pPhone = m_pActFW.PhoneManager.GetPhoneNumberFromString( sData, pEntity );
 
       field.SetValue( pEntity, pPhone );
 
@@ -410,8 +401,6 @@ internal abstract partial class SellazaAct7Table
       String sData = null;
       PhoneNumberFieldDescriptor field = null;
 
-      sData = null;
-      pPhone = null;
       field = m_pActFW.PhoneManager.GetPhoneNumberFieldDescriptor( sFieldName );
       sData = "";
       if ( field != null )
@@ -428,11 +417,7 @@ internal abstract partial class SellazaAct7Table
 
     protected String CreateFieldInfo( String sDisplayName, String sFieldName, String sFieldType, String sTableName, String sFlags )
     {
-      String sFieldInfo = null;
-
-      sFieldInfo = "";
-      
-      sFieldInfo = sDisplayName + "\n" +
+      String sFieldInfo = sDisplayName + "\n" +
                    sFieldName + "\n" +
                    sFieldType + "\n" +
                    sTableName + "\n" +
@@ -467,7 +452,6 @@ internal partial class SellazaAct7ContactTable : SellazaAct7Table
   //
   public SellazaAct7ContactTable( ActFramework pActFW ) : base( pActFW )
   {
-    m_pContacts = null;
     m_pContact = null;
     m_pContacts = new SellazaAct7Lists.ListManager( pActFW, 'C' );
     m_psFullName = "-";
@@ -529,9 +513,7 @@ internal partial class SellazaAct7ContactTable : SellazaAct7Table
   [return: MarshalAs(UnmanagedType.U1)]
   public override bool SetField( String sFieldName, Byte[] cbValue )
   {
-    Boolean bSuccess = false;
-
-    bSuccess = InternalSetField( GetFieldDescriptor( sFieldName ), m_pContact, cbValue );
+    Boolean bSuccess = InternalSetField( GetFieldDescriptor( sFieldName ), m_pContact, cbValue );
 
     return bSuccess;
   }
@@ -542,8 +524,7 @@ internal partial class SellazaAct7ContactTable : SellazaAct7Table
   [return: MarshalAs(UnmanagedType.U1)]
   public override bool SetField( String sFieldName, ref double dValue )
   {
-    Boolean bSuccess = false;
-    bSuccess = InternalSetField( GetFieldDescriptor( sFieldName ), m_pContact, ref dValue );
+    Boolean bSuccess = InternalSetField( GetFieldDescriptor( sFieldName ), m_pContact, ref dValue );
     return bSuccess;
   }
 
@@ -678,12 +659,9 @@ internal partial class SellazaAct7ActivityTable : SellazaAct7Table
     HistoryType[] pHistoryTypes = null;
     int iHistoryType;
     int iHistoryTypes;
-    SystemHistoryType eHistType;
 
     Module1.SellazaLogWrite("GetHistoryType(" + eHistoryType + ")");
 
-    pHistoryType = null;
-    eHistType = (SystemHistoryType)eHistoryType;
     pHistoryTypes = m_pActFW.Histories.GetHistoryTypes();
 
     if (pHistoryTypes != null)
@@ -691,7 +669,7 @@ internal partial class SellazaAct7ActivityTable : SellazaAct7Table
       iHistoryTypes = pHistoryTypes.Length;
       for (iHistoryType = 0; iHistoryType < iHistoryTypes; iHistoryType++)
       {
-        if (pHistoryTypes[iHistoryType].HistoryTypeId == (int)eHistType)
+        if (pHistoryTypes[iHistoryType].HistoryTypeId == eHistoryType)
         {
         pHistoryType = pHistoryTypes[iHistoryType];
         break;
@@ -743,7 +721,6 @@ internal partial class SellazaAct7NoteTable : SellazaAct7Table
   //
   public SellazaAct7NoteTable( ActFramework pActFW ) : base( pActFW )
   {
-    m_pNotes = null;
     m_pCurrentNote = null;
     m_bSeparateMemos = true;
     m_pNotes = new SellazaAct7Lists.ListManager( pActFW, 'N' );
@@ -849,7 +826,6 @@ internal partial class SellazaAct7HistoryTable : SellazaAct7Table
   //
   public SellazaAct7HistoryTable( ActFramework pActFW ) : base( pActFW )
   {
-    m_pHistories = null;
     m_pCurrentHistory = null;
     m_pHistories = new SellazaAct7Lists.ListManager( pActFW, 'H' );    
   }
@@ -914,10 +890,7 @@ internal partial class SellazaAct7HistoryTable : SellazaAct7Table
   public override bool SetField( String sFieldName, ref double dValue )
   {
     Boolean bSuccess;
-    {
-      double dVal = dValue;
-      Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + dVal + ")");
-    }
+    Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + dValue + ")");
     bSuccess = InternalSetField( m_pActFW.Histories.GetFieldDescriptor( sFieldName ), m_pCurrentHistory, ref dValue );
     return bSuccess;
   }
@@ -929,10 +902,7 @@ internal partial class SellazaAct7HistoryTable : SellazaAct7Table
   public override bool SetField( String sFieldName, ref bool bValue )
   {
     Boolean bSuccess;
-    {
-      Boolean bVal = bValue;
-      Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + bVal + ")");
-    }
+    Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + bValue + ")");
     bSuccess = InternalSetField( m_pActFW.Histories.GetFieldDescriptor( sFieldName ), m_pCurrentHistory, ref bValue );
 
     return bSuccess;
@@ -945,10 +915,7 @@ internal partial class SellazaAct7HistoryTable : SellazaAct7Table
   public override bool SetField( String sFieldName, ref int iValue )
   {
     Boolean bSuccess;
-    {
-      int iVal = iValue;
-      Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + iVal + ")");
-    }
+    Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + iValue + ")");
     bSuccess = InternalSetField( m_pActFW.Histories.GetFieldDescriptor( sFieldName ), m_pCurrentHistory, ref iValue );
     return bSuccess;
   }
@@ -959,11 +926,8 @@ internal partial class SellazaAct7HistoryTable : SellazaAct7Table
   [return: MarshalAs(UnmanagedType.U1)]
   public override bool SetField( String sFieldName, ref System.DateTime dValue )
   {
-    Boolean bSuccess = true;
-    {
-      System.DateTime dVal = dValue;
-      Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + dVal + ")");
-    }
+    Boolean bSuccess;
+    Module1.SellazaLogWrite("SellazaAct7HistoryTable::SetField(" + sFieldName + ", " + dValue + ")");
     bSuccess = InternalSetField( m_pActFW.Histories.GetFieldDescriptor( sFieldName ), m_pCurrentHistory, ref dValue );
     return bSuccess;
   }
@@ -971,9 +935,7 @@ internal partial class SellazaAct7HistoryTable : SellazaAct7Table
   [return: MarshalAs(UnmanagedType.U1)]
   public override bool SetFlag( String sFlag, [MarshalAs(UnmanagedType.U1)]bool bValue )
   {
-    Boolean bSuccess = true;
-
-    bSuccess = base.SetFlag( sFlag, bValue );
+    Boolean bSuccess = base.SetFlag( sFlag, bValue );
 
     return bSuccess;
   }
@@ -1059,7 +1021,6 @@ internal partial class SellazaAct7GroupTable : SellazaAct7Table
   //
   public SellazaAct7GroupTable( ActFramework pActFW ) : base( pActFW )
   {
-    m_pGroups = null;
     m_pGroup = null;
     m_pGroups = new SellazaAct7Lists.ListManager( pActFW, 'G' );
   }
@@ -1177,9 +1138,7 @@ internal partial class SellazaAct7GroupTable : SellazaAct7Table
   [return: MarshalAs(UnmanagedType.U1)]
   public override bool SetFlag( string sFlag, [MarshalAs(UnmanagedType.U1)]bool bValue )
   {
-    Boolean bSuccess = true;
-
-    bSuccess = base.SetFlag( sFlag, bValue );
+    Boolean bSuccess = base.SetFlag( sFlag, bValue );
 
     return bSuccess;
   }
