@@ -10,7 +10,6 @@ namespace ObveLia {
 
 		public SellazaAct7CompanyTable(ActFramework pActFW): base(pActFW)
 		{
-			m_pCompanies=null;
 			m_pCompany=null;
 
 			m_pCompanies=new ListManager(pActFW,'Y');

@@ -19,7 +19,6 @@ namespace ObveLia {
 		protected string m_psSyncManagerId;
 		public SellazaAct7OpportunityTable(ActFramework pActFW)
 			: base(pActFW) {
-			m_pOpportunities=null;
 			m_pOpportunity=null;
 			m_pOpportunityProduct=null;
 			m_pOpportunities=new ListManager(pActFW,'O');
@@ -56,7 +55,6 @@ namespace ObveLia {
 
 		public override int GetPos() {
 			int iReturn;
-			iReturn=0;
 			if(m_bSubRecord) {
 				iReturn=m_iOnSubRecord;
 			}
@@ -122,17 +120,14 @@ namespace ObveLia {
 		}
 
 		public string GetManager() {
-			bool bFound=true;
 			int iManager;
 			string sManager;
-			string sReturn=null;
-			sManager=null;
-			sReturn="";
+			string sReturn="";
 
 			sManager=m_pOpportunity.Manager;
 
 			for(iManager=0;iManager<m_pActFW.Users.Users.Length;++iManager) {
-				if(m_pActFW.Users.Users[iManager].UserLogOn.Equals(sManager) == bFound || m_pActFW.Users.Users[iManager].DisplayName.Equals(sManager) == bFound) {
+				if(m_pActFW.Users.Users[iManager].UserLogOn.Equals(sManager) || m_pActFW.Users.Users[iManager].DisplayName.Equals(sManager)) {
 					sReturn = m_pActFW.Users.Users[iManager].ID.ToString();
 					return sReturn;
 				}
@@ -143,7 +138,6 @@ namespace ObveLia {
 
 		protected string GetOpportunityInvisibleGroups() {
 			string sReturn;
-			sReturn=null;
 			sReturn="";
 			return sReturn;
 		}

@@ -26,9 +26,7 @@ namespace ObveLia
 		}
 
 		protected void AddListItem(int iActivityTypeId,DateTime dtStart,DateTime dtEnd) {
-			int		iLocalActivityTypeId;
-			iLocalActivityTypeId=iActivityTypeId;
-			ObveLia.Module1.SellazaLogWrite("Adding list item: "+iLocalActivityTypeId.ToString()+", Min = "+dtStart.ToString()+", Max = "+dtEnd.ToString());
+			Module1.SellazaLogWrite("Adding list item: "+iActivityTypeId.ToString()+", Min = "+dtStart.ToString()+", Max = "+dtEnd.ToString());
 			m_aList.Add(new SellazaListItem(iActivityTypeId,dtStart,dtEnd));
 
 		}
