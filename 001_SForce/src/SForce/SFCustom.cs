@@ -255,8 +255,7 @@ namespace SForce
 
                 if ((cType != 'A') || (m_iOwnerFilter == 0))
                 {
-                    GetUserInfoResult userInfo = null;
-                    userInfo = m_binding.getUserInfo();
+                    GetUserInfoResult userInfo = m_binding.getUserInfo();
 
                     sClause = " where OwnerId = '" + userInfo.userId + "'";
                 }
@@ -734,20 +733,12 @@ namespace SForce
 
         private String EncodeString(String sValue)
         {
-            String s1 = sValue.Replace("=", "\x05");
-            String s2 = s1.Replace("\t", "\x06");
-            String s3 = s2.Replace("\n", "\x08");
-
-            return s3;
+            return sValue.Replace("=", "\x05").Replace("\t", "\x06").Replace("\n", "\x08");
         }
 
         private String DecodeString(String sValue)
         {
-            String s1 = sValue.Replace("\x05", "=");
-            String s2 = s1.Replace("\x06", "\t");
-            String s3 = s2.Replace("\x08", "\n");
-
-            return s3;
+            return sValue.Replace("\x05", "=").Replace("\x06", "\t").Replace("\x08", "\n");
         }
 
 
@@ -791,10 +782,7 @@ namespace SForce
                     w = File.CreateText(m_sErrorLogPath);
                 }
 
-                System.Type myType = e.GetType();
-                string errType = myType.FullName;
-                errType = errType.ToUpper();
-                w.WriteLine("Encountered exception: " + errType);
+                w.WriteLine("Encountered exception: " + e.GetType().FullName.ToUpper());
 
                 String log;
                 log = "<" + m_iErrorLogLine.ToString() + "> (" + DateTime.Now.ToString() + ") " + sLogLine;
