@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using Act.Framework;
 using System.Runtime.InteropServices;
 using Act.Framework.Groups;
@@ -10,7 +9,6 @@ using System.Drawing;
 using System.IO;
 using System.Drawing.Imaging;
 using Act.Framework.Histories;
-using System.Security.Cryptography;
 using Act.Framework.Phones;
 using Act.Framework.MutableEntities;
 using Act.Framework.Database;
