@@ -135,7 +135,7 @@ namespace Act.Framework.MutableEntities
         public MutableEntity()
         {
             Values["ID"] = ID.ToString();
-        }    // the contact of a secondary contact, the opportunity of a product
+        }
 
         public void Update()
         {
